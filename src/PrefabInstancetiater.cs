@@ -76,23 +76,23 @@ public class PrefabInstancetiater : MonoBehaviour, Vuforia.ITrackableEventHandle
                 modelTransform.localScale = scale;
 
                 // Searches from this object, so the renderers and colliders of the newly parented
-                // model are disabled too.
+                // model are enabled too.
                 Renderer[] rendererComponents = GetComponentsInChildren<Renderer>(true);
                 Collider[] colliderComponents = GetComponentsInChildren<Collider>(true);
 
-                // Disable rendering:
+                // Enable rendering:
                 foreach (Renderer component in rendererComponents)
                 {
-                    component.enabled = false;
+                    component.enabled = true;
                 }
 
-                // Disable colliders:
+                // Enable colliders:
                 foreach (Collider component in colliderComponents)
                 {
-                    component.enabled = false;
+                    component.enabled = true;
                 }
 
-                // The renderers and colliders disabled above stay off on the spawned model.
+                // The spawned model shows with the renderers and colliders enabled above.
                 modelTransform.gameObject.SetActive(true);
             }
             else if (!isPlayer)
@@ -106,16 +106,16 @@ public class PrefabInstancetiater : MonoBehaviour, Vuforia.ITrackableEventHandle
                 Renderer[] rendererComponents = GetComponentsInChildren<Renderer>(true);
                 Collider[] colliderComponents = GetComponentsInChildren<Collider>(true);
 
-                // Disable rendering:
+                // Enable rendering:
                 foreach (Renderer component in rendererComponents)
                 {
-                    component.enabled = false;
+                    component.enabled = true;
                 }
 
-                // Disable colliders:
+                // Enable colliders:
                 foreach (Collider component in colliderComponents)
                 {
-                    component.enabled = false;
+                    component.enabled = true;
                 }
 
                 modelTransform.gameObject.SetActive(true);
