@@ -57,6 +57,7 @@ public class EnemyControl : CardControl
         {
             r.enabled = false;
         }
+        tag = "Untagged";
         StopAttacking();
     }
 

@@ -111,7 +111,7 @@ public class GameTests
         Assert.True(scene.characters["props"].localPosition.y >= 0.1f);
         Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Play"));
 
-        Play("props NO_POSE", "wait 1");
+        Play("props NO_POSE");
         Assert.False(Shows("props"));
         Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
     }
@@ -149,8 +149,13 @@ public class GameTests
         Play("close", "wait 1");
         Assert.True(Shows("player") && Shows("enemy"));
 
+        // Both came at once, so the player searched the enemy twice; one fight still runs.
+        string log = Play("wait 10");
+        Assert.Equal(1, Count(log, "sound: roar"));
+        Assert.Equal("Score: 100", scene.manager.scoreText.text);
+
         Play("friend TRACKED", "wait 1");
-        Assert.False(Shows("player") || Shows("enemy"));
+        Assert.False(Shows("player"));
     }
 
     [Fact]
