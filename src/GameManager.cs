@@ -18,7 +18,6 @@ public class GameManager : MonoBehaviour
     public bool PlayerCreated, EnemyCreated, FriendCreated;
     public bool PlayerFound, EnemyFound, FriendFound;
 
-    [Space(10)]
     public GameObject infoPanel;
     public GameObject winPanel;
     public Text cardInfoText;
