@@ -125,7 +125,7 @@ public class Scene
                 Engine.PlayFrame(Frame);
             Print();
         }
-        else if (line.Trim() == "close")
+        else if (words.Length == 1 && words[0] == "close")
             manager.HideInfoPanel();
         else if (words.Length == 2 && words[0] == "tag")
             spawner.SetModelTransformTag(words[1]);

@@ -101,14 +101,11 @@ namespace UnityEngine
         public override bool Equals(object o) => base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
 
-        // Copies the object with its children and components.
-        public static T Instantiate<T>(T original) where T : Object
+        // Copies the component's object with its children and components.
+        public static T Instantiate<T>(T original) where T : Component
         {
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
-            GameObject copy = source.Copy(null);
-            if (original is GameObject)
-                return copy as T;
-            return (T)(Object)copy.components[source.components.IndexOf(original as Component)];
+            GameObject copy = original.gameObject.Copy(null);
+            return (T)copy.components[original.gameObject.components.IndexOf(original)];
         }
 
         public static void Destroy(Object obj)
