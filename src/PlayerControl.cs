@@ -129,11 +129,15 @@ public class PlayerControl : MonoBehaviour
     Coroutine audioRoutine;
     public void AttackEnemy()
     {
-        // Looks up an enemy first; if none exists this starts the idle attack loop and the routine
-        // below still runs.
+        // Looks up an enemy first; if none exists this starts the idle attack loop instead, and no
+        // hit is counted.
         if(enemy == null)
         {
             SearchEnemy();
+            if(enemy == null)
+            {
+                return;
+            }
         }
 
         anim.ResetTrigger(idle);
@@ -150,6 +154,11 @@ public class PlayerControl : MonoBehaviour
         {
             Debug.Log("Start Attack Routine");
             anim.ResetTrigger(idle);
+            // One idle attack loop at a time: the one held before is stopped first.
+            if((object)routine != null)
+            {
+                StopCoroutine(routine);
+            }
             routine = StartCoroutine(KeepAttacking());
         }
        

@@ -58,12 +58,12 @@ public class PrefabInstancetiater : MonoBehaviour, Vuforia.ITrackableEventHandle
 
     Transform modelTransform;
 	/// <summary>
-	/// Each call spawns another instance and keeps a reference only to the newest, so only that one
-	/// is destroyed on loss.
+	/// Spawns an instance unless one is already out, so one sighting, whatever its found statuses,
+	/// gives one model, which is destroyed on loss.
 	/// </summary>
 	public void OnTrackingFound()
     {
-        if (prefab != null)
+        if (prefab != null && modelTransform == null)
         {
             if (isPlayer)
             {

@@ -77,9 +77,10 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 		Debug.Log (mTrackableBehaviour.TrackableName + " p:" + previousStatus + " n:" + newStatus);
 		if (newStatus == Vuforia.TrackableBehaviour.Status.DETECTED ||
 			newStatus == Vuforia.TrackableBehaviour.Status.TRACKED) {
-			// The count rises on each found event, but the character only appears after
-			// DelayRender's wait.
-			GameManager.Instance.noOfCharacters++;
+			// The count rises once a sighting (init marks the card counted until it is lost), but
+			// the character only appears after DelayRender's wait.
+			if (!init)
+				GameManager.Instance.noOfCharacters++;
 			if (GameManager.Instance.noOfCharacters > 0) {
 				GameManager.Instance.AudioStop();
 			}
@@ -88,10 +89,11 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 			StartCoroutine (DelayRender ());
 		} 
 		else {
-			// init guards the decrement so a lost event before any found event does not push the
-			// count down.
+			// init guards the decrement so a lost event that follows no found event does not push
+			// the count down.
 			if (init)
 				GameManager.Instance.noOfCharacters--;
+			init = false;
 			if (GameManager.Instance.noOfCharacters == 0)
 			{
 				GameManager.Instance.StopCameraParticle();
@@ -229,7 +231,9 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 		}
 		Debug.Log ("Trackable " + mTrackableBehaviour.TrackableName + " lost");	
 
-		// Resetting once and locks lets the next found event render again.
+		// A pending delayed render is dropped; resetting once and locks lets the next found event
+		// render again.
+		StopAllCoroutines ();
 		once = true;
 		locks = false;
 		}

@@ -44,6 +44,12 @@ public class GameTests
         string log = Play("wait 6");
         Assert.Equal(2, Count(log, "Can play Sound True"));
         Assert.Contains("sound: shout", log);
+
+        // Told twice to attack with no enemy there, it starts no fight and counts no hit.
+        PlayerControl control = scene.characters["player"].GetComponent<PlayerControl>();
+        control.AttackEnemy();
+        control.AttackEnemy();
+        Assert.DoesNotContain("Start attacking enemy", Play("wait 4"));
     }
 
     [Theory]
@@ -134,6 +140,16 @@ public class GameTests
         Assert.False(scene.manager.PlayerCreated);
         Assert.Equal("Untagged", scene.characters["player"].tag);
         Assert.True(scene.manager.music.isPlaying);
+
+        // A sighting counts once whatever its found statuses, and once lost whatever its lost ones.
+        Play("player DETECTED", "player TRACKED", "wait 3");
+        Assert.Equal(1, scene.manager.noOfCharacters);
+        Play("player EXTENDED_TRACKED", "player NO_POSE", "wait 1");
+        Assert.Equal(0, scene.manager.noOfCharacters);
+
+        // Lost and found again during the two-second wait, the card shows once.
+        Play("player TRACKED", "wait 1", "player NO_POSE", "wait 0.5", "player TRACKED", "wait 3");
+        Assert.Equal(1, scene.manager.noOfPlayer);
     }
 
     [Fact]
@@ -173,6 +189,10 @@ public class GameTests
 
         Play("prefab EXTENDED_TRACKED", "wait 1");
         Assert.Single(scene.spawner.GetComponentsInChildren<Renderer>(true));
+
+        // Found again under another status, the card keeps its one model, and loses it on loss.
+        Play("prefab TRACKED", "prefab NO_POSE", "wait 1");
+        Assert.Empty(scene.spawner.GetComponentsInChildren<Renderer>(true));
     }
 
     [Fact]
