@@ -155,7 +155,7 @@ public class PlayerControl : MonoBehaviour
             Debug.Log("Start Attack Routine");
             anim.ResetTrigger(idle);
             // One idle attack loop at a time: the one held before is stopped first.
-            if((object)routine != null)
+            if(routine != null)
             {
                 StopCoroutine(routine);
             }
@@ -170,8 +170,7 @@ public class PlayerControl : MonoBehaviour
     int count = 0;
     public void StopAttacking()
     {
-        // The cast to object tests the raw reference, bypassing Unity's overloaded equality.
-        if((object)routine != null)
+        if(routine != null)
         {
             StopCoroutine(routine);
             // The string overload only stops routines started by name; the handle stop above
@@ -194,7 +193,7 @@ public class PlayerControl : MonoBehaviour
         anim.ResetTrigger(attack);
         Idle();
 
-        if((object)audioRoutine != null)
+        if(audioRoutine != null)
         {
             StopCoroutine(audioRoutine);
             if(source)
@@ -209,12 +208,12 @@ public class PlayerControl : MonoBehaviour
             RunAttackAnimation();
         }
 
-        if((object)particleRoutine != null)
+        if(particleRoutine != null)
         {
             StopCoroutine(particleRoutine);
         }
 
-        if((object)trailRoutine != null)
+        if(trailRoutine != null)
         {
             StopCoroutine(trailRoutine);
         }
