@@ -583,11 +583,9 @@ public class PlayerControl : MonoBehaviour
 
     public void Attack ()
     {
-        var animRC = anim.GetCurrentAnimatorStateInfo(0);
-
         // Skips the trigger while either attack state plays, so repeated calls do not restart the
         // animation or stack sounds, trails and particles.
-        if (!animRC.IsName("Attack"))
+        if (!anim.GetCurrentAnimatorStateInfo(0).IsName("Attack"))
             if (!anim.GetCurrentAnimatorStateInfo(0).IsName("Attack1"))
             {
                 anim.SetTrigger(attack);

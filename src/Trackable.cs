@@ -117,10 +117,9 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 		// model's facing.
 		Vector3 relativePos = transform.InverseTransformPoint (Camera.main.transform.position);
 		float angle = Mathf.Atan2 (relativePos.x, relativePos.z) * Mathf.Rad2Deg;
-		Vector3 v = new Vector3 (0, angle + deltaAngle, 0);
 
 		if (lookAtCam)
-			childObject.localRotation = Quaternion.Euler (v);
+			childObject.localRotation = Quaternion.Euler (new Vector3 (0, angle + deltaAngle, 0));
 
 
 		childObject.localScale = scale;
@@ -128,8 +127,7 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 
 		
 		// Passing true also collects renderers on inactive children.
-		Renderer[] rdrs = GetComponentsInChildren<Renderer> (true);
-		foreach (Renderer r in rdrs) {
+		foreach (Renderer r in GetComponentsInChildren<Renderer> (true)) {
 			r.enabled = true;
 		}
 
@@ -175,8 +173,7 @@ public class Trackable : MonoBehaviour, Vuforia.ITrackableEventHandler
 	public void OnTrackingLost ()
 		{
 		lost = true;
-		Renderer[] rdrs = GetComponentsInChildren<Renderer> (true);
-		foreach (Renderer r in rdrs) {
+		foreach (Renderer r in GetComponentsInChildren<Renderer> (true)) {
 			r.enabled = false;
 		}
 		
