@@ -72,7 +72,7 @@ public class PrefabInstancetiater : MonoBehaviour, Vuforia.ITrackableEventHandle
                 modelTransform = Instantiate<Transform>(prefab);
                 modelTransform.parent = transform;
                 modelTransform.localPosition = position;
-                modelTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 0f));
+                modelTransform.localRotation = Quaternion.identity;
                 modelTransform.localScale = scale;
 
                 // Searches from this object, so the renderers and colliders of the newly parented
@@ -100,7 +100,7 @@ public class PrefabInstancetiater : MonoBehaviour, Vuforia.ITrackableEventHandle
                 modelTransform = Instantiate<Transform>(prefab);
                 modelTransform.parent = transform;
                 modelTransform.localPosition = position;
-                modelTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 0f));
+                modelTransform.localRotation = Quaternion.identity;
                 modelTransform.localScale = scale;
 
                 Renderer[] rendererComponents = GetComponentsInChildren<Renderer>(true);
